@@ -26,6 +26,7 @@ namespace PrisaTor
         private Form2 frm2;
         private Form5 frm5;
         public string m_sFilePath;
+        public string m_sImagePath;
         public UInt32 m_dwFileSize;
         public UInt32 m_DataX_len;
         public UInt32 m_bDbg;

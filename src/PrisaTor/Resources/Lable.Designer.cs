@@ -205,11 +205,47 @@ namespace PrisaTor.Resources {
         }
         
         /// <summary>
+        ///   查找类似 Load AP file 的本地化字符串。
+        /// </summary>
+        internal static string Load_ap_file {
+            get {
+                return ResourceManager.GetString("Load_ap_file", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 錯誤的檔案類型 的本地化字符串。
         /// </summary>
         internal static string Not_support_file_type {
             get {
                 return ResourceManager.GetString("Not_support_file_type", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Open file 的本地化字符串。
+        /// </summary>
+        internal static string Open_file {
+            get {
+                return ResourceManager.GetString("Open_file", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Program failed! 的本地化字符串。
+        /// </summary>
+        internal static string Program_fail {
+            get {
+                return ResourceManager.GetString("Program_fail", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Program succeeded! 的本地化字符串。
+        /// </summary>
+        internal static string Program_success {
+            get {
+                return ResourceManager.GetString("Program_success", resourceCulture);
             }
         }
         

@@ -1,6 +1,5 @@
 using System;
 using Alrorix;
-using TM4100_Dongle;
 
 namespace PrisaTor.device
 {
