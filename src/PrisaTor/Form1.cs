@@ -374,7 +374,7 @@ namespace PrisaTor
                 }
                 else
                 {
-                    byte[] tmp = new byte[m_pCodData.Length - 1];
+                    byte[] tmp = new byte[m_pCodData.Length];
                     Array.Copy(m_pCodData, tmp, tmp.Length);
                     m_lcdDevice.imageBinData = tmp;
                 }                
@@ -904,7 +904,8 @@ namespace PrisaTor
             int curIndex = ((ListBox)sender).SelectedIndex;
             if (curIndex == -1) return;
 
-            m_ctlImage.Items[curIndex].ToString();
+            m_sImagePath = m_ctlImage.Items[curIndex].ToString();
+            new Form3(this).ShowDialog(this);
         }
                  
         private void Form1_Load(object sender, EventArgs e)
@@ -1269,6 +1270,7 @@ namespace PrisaTor
             if (isUpdating == true )
             {
                 e.Cancel = true;
+                return;
             }
             
             if (thread_usb != null && thread_usb.IsAlive)
@@ -1571,8 +1573,8 @@ namespace PrisaTor
 
         public UInt32 Build()
         {
-            // Both arrays are indexed by list position. An image whose extension has no converter
-            // leaves a null slot, and the header and copy loops below index every slot.
+            // Both arrays are indexed by list position; the header and copy loops below index every
+            // slot.
             IPicConvert[] converters = new IPicConvert[m_ctlImage.Items.Count];
             Stream[] streams = new Stream[m_ctlImage.Items.Count];
             MemoryStream output = new MemoryStream();
@@ -1617,7 +1619,7 @@ namespace PrisaTor
                 }
                 if (frm2.isCompress.Checked)
                 {
-                    config.compress = "RLE";
+                    config.compress = frm2.compressRLE2.Checked ? "RLE2" : (frm2.compressNONE.Checked ? "None" : "RLE");
                 }
                 else
                 {
@@ -1645,11 +1647,9 @@ namespace PrisaTor
                 config.filename = maps[m_ctlImage.Items[i].ToString()];
                 PicConvertFactory convertFactory = new PicConvertFactory();
                 CompressFactory compressFactory = new CompressFactory();
-                // The converter is chosen from the text after the last dot of the mapped path, so
-                // the extension must be present in the stored path.
-                int dot = config.filename.LastIndexOf('.');
-                string extension = config.filename.Substring(dot + 1);
-                IPicConvert converter = convertFactory.createPicConvert(extension);
+                // Every picture goes through BmpConvert, which loads any format GDI+ reads; the
+                // converter is named after the output type, RGB565 or RGB888.
+                IPicConvert converter = convertFactory.createPicConvert(config.outputType.Replace("RGB", "BMP"));
                 ICompress compress = compressFactory.createCompress(config.compress);
                 if (converter != null)
                 {

@@ -94,6 +94,11 @@ namespace PrisaTor
           this.mainForm.m_bIsEndian = 1u;
         else
           this.mainForm.m_bIsEndian = 0u;
+        uint size;
+        uint.TryParse(this.m_ctlResizeWidth.Text, out size);
+        this.mainForm.m_dwResize_Width = size;
+        uint.TryParse(this.m_ctlResizeHeight.Text, out size);
+        this.mainForm.m_dwResize_Height = size;
         // If neither bitmap type is checked, the main form keeps its previous bitmap type. The
         // early return is safe only because this is the last step.
         if (this.m_ctlBmpType1.Checked)
@@ -122,6 +127,8 @@ namespace PrisaTor
           this.m_ctlEndian.Checked = true;
         else
           this.m_ctlEndian.Checked = false;
+        this.m_ctlResizeWidth.Text = System.Convert.ToString(this.mainForm.m_dwResize_Width);
+        this.m_ctlResizeHeight.Text = System.Convert.ToString(this.mainForm.m_dwResize_Height);
         // A bitmap type other than 1 or 2 leaves both radio buttons in their designer state. Since
         // the buttons share a group box, checking one clears the other.
         if (this.mainForm.m_iBMPType == 1)

@@ -237,7 +237,7 @@ namespace PrisaTor
 
         private void m_ctlImageOK_Click(object sender, EventArgs e)
         {
-            string sSourcePath = GetAppDir() + @"\tmp";
+            string sSourcePath = MakeAppDir("tmp");
             // Only the file name is kept, so the saved copy always ends in .bmp whatever the
             // source format; e.g. photo.png becomes tmp\photo.bmp.
             string filename = Path.GetFileNameWithoutExtension(this.m_sImagePath2);
@@ -248,7 +248,7 @@ namespace PrisaTor
 
             int width = bm.Width;
             int height = bm.Height;
-            sSourceFilename = sSourcePath + @"\" + filename + ".bmp";
+            sSourceFilename = sSourcePath + Path.DirectorySeparatorChar + filename + ".bmp";
             mainForm.SaveBitmap(bm, sSourceFilename);
 
             // Points the map entry for the original path at the saved copy, so opening the same

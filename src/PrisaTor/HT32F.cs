@@ -169,7 +169,6 @@ namespace PrisaTor
 
         public bool eraseExtFlash(UInt32 start, UInt32 end, UInt32 blockSize, IProgress p)
         {
-            bool r = false;
             if (p != null)
             {
                 p.updateProgress(0, STAGE_OTHER);
@@ -201,7 +200,7 @@ namespace PrisaTor
             {
                 p.updateProgress(100, STAGE_OTHER);
             }
-            return r;
+            return true;
         }
 
         public bool programFlash(UInt32 start, UInt32 end, Byte[] flashData, IProgress p)

@@ -8,7 +8,7 @@ namespace PrisaTor.Pic.Compress
        [MethodImpl(MethodImplOptions.NoInlining)]
         public ICompress createCompress(String type)
        {
-           if (type.Equals("Plain", StringComparison.OrdinalIgnoreCase))
+           if (type.Equals("None", StringComparison.OrdinalIgnoreCase))
            {
                return new Compress_NONE();
            }

@@ -91,26 +91,23 @@ namespace PrisaTor.Pic.Convert
                 }
                 else
                 {
-                    srcBmpData = bmp.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format16bppRgb565);
-                    data = new byte[srcBmpData.Stride * bmp.Height];
-                    System.Runtime.InteropServices.Marshal.Copy(srcBmpData.Scan0, data, 0, data.Length);
-
-                    // For example, width 3 gives 6 pixel bytes in an 8-byte stride.
-                    if ((bmp.Width * 2) != srcBmpData.Stride)
+                    // libgdiplus (Mono) cannot lock a bitmap as Format16bppRgb565, so the rows are
+                    // read as 24-bit B, G, R and each pixel is packed here into 5-6-5 bits, low
+                    // byte first as GDI+ stores them. The row padding is dropped on the way.
+                    srcBmpData = bmp.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                    byte[] rgb = new byte[srcBmpData.Stride * bmp.Height];
+                    System.Runtime.InteropServices.Marshal.Copy(srcBmpData.Scan0, rgb, 0, rgb.Length);
+                    data = new byte[bmp.Width * 2 * bmp.Height];
+                    for (int i = 0; i < bmp.Height; i++)
                     {
-                        byte[] data_;
-                        data_ = new byte[bmp.Width * 2 * bmp.Height];
-                        for (int i = 0; i < bmp.Height; i++)
+                        for (int j = 0; j < bmp.Width; j++)
                         {
-                            for (int j = 0; j < (bmp.Width * 2); j++)
-                            {
-                                data_[(i * bmp.Width * 2) + j] = data[(i * (srcBmpData.Stride)) + j];
-                            }
+                            int src = (i * srcBmpData.Stride) + (j * 3);
+                            int color = (rgb[src] >> 3) | ((rgb[src + 1] & 0xFC) << 3) | ((rgb[src + 2] & 0xF8) << 8);
+                            data[((i * bmp.Width) + j) * 2] = (byte)color;
+                            data[((i * bmp.Width) + j) * 2 + 1] = (byte)(color >> 8);
                         }
-                        data = null;
-                        data = data_;
                     }
-
                 }
 
                 bmp.Dispose();
