@@ -95,9 +95,6 @@ namespace PrisaTor.Tests
                 lcd.closeDevice();
                 Forms.Close(tiny);
                 Reader.platformReader = null;
-                // Lets the released single-instance mutex go, so a later downloader is the first.
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
             }
         }
     }

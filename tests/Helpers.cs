@@ -199,8 +199,13 @@ namespace PrisaTor.Tests
         /// </summary>
         public static void Close(Form form)
         {
+            // The downloader releases its single-instance mutex on closing; closing the handle
+            // too lets a later downloader in this process be the first again.
+            System.Threading.Mutex mutex = form is TinyProgrammer ? Ui.Get<System.Threading.Mutex>(form, "mutex") : null;
             form.Close();
             Application.DoEvents();
+            if (mutex != null)
+                mutex.Dispose();
         }
     }
 }
