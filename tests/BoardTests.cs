@@ -14,21 +14,13 @@ namespace PrisaTor.Tests
         static readonly byte[] Ap = Enumerable.Range(0, 3000).Select(i => (byte)(i * 13 + 1)).ToArray();
 
         /// <summary>
-        /// The version record as Form1 builds it: 0x08, three zeros, 'V', the tag, two zeros.
-        /// </summary>
-        static byte[] VersionRecord(string tag)
-        {
-            return new byte[] { 0x08, 0, 0, 0, 0x56 }.Concat(tag.Select(c => (byte)c)).Concat(new byte[2]).ToArray();
-        }
-
-        /// <summary>
         /// A board that runs an AP (normal mode).
         /// </summary>
         static void ProgramAndStartAp()
         {
             LCDPlatform lcd = new LCDPlatform();
             lcd.APBinData = Ap;
-            lcd.versionBinData = VersionRecord("1.0.0");
+            lcd.versionBinData = Pictures.VersionRecord("1.0.0");
             Assert.True(lcd.program(new ProgressLog()));
             Assert.True(lcd.rebootDevice(0));
             Assert.False(lcd.isIAPMode());
@@ -43,7 +35,7 @@ namespace PrisaTor.Tests
                 LCDPlatform lcd = new LCDPlatform();
                 Assert.True(lcd.findDevice());
                 Assert.True(lcd.isIAPMode());
-                byte[] version = VersionRecord("1.2.3");
+                byte[] version = Pictures.VersionRecord("1.2.3");
                 byte[] image = Enumerable.Range(0, 70000).Select(i => (byte)(i / 3)).ToArray();
                 lcd.APBinData = Ap;
                 lcd.versionBinData = version;

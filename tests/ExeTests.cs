@@ -12,7 +12,7 @@ namespace PrisaTor.Tests
     public class ExeTests
     {
         static readonly byte[] Ap = Enumerable.Range(0, 2500).Select(i => (byte)(i * 5 + 3)).ToArray();
-        static readonly byte[] Version = { 0x08, 0, 0, 0, 0x56, (byte)'1', (byte)'.', (byte)'2', (byte)'.', (byte)'3', 0, 0 };
+        static readonly byte[] Version = Pictures.VersionRecord("1.2.3");
 
         [Fact]
         public void CreateExePacksPicturesApAndVersionBehindTheProgram()

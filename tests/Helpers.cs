@@ -141,6 +141,14 @@ namespace PrisaTor.Tests
             return path;
         }
 
+        /// <summary>
+        /// The version record as Form1 builds it: 0x08, three zeros, 'V', the tag, two zeros.
+        /// </summary>
+        public static byte[] VersionRecord(string tag)
+        {
+            return new byte[] { 0x08, 0, 0, 0, 0x56 }.Concat(tag.Select(c => (byte)c)).Concat(new byte[2]).ToArray();
+        }
+
         public static readonly Color[] Colors = { Color.Red, Color.Lime, Color.Blue, Color.White, Color.Black, Color.Yellow };
 
         /// <summary>

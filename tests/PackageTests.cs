@@ -30,7 +30,7 @@ namespace PrisaTor.Tests
             string image = Path.Combine(dir, "image.bin");
             byte[] imageBytes = Enumerable.Range(0, 5000).Select(i => (byte)(i * 7)).ToArray();
             File.WriteAllBytes(image, imageBytes);
-            byte[] version = { 0x08, 0, 0, 0, 0x56, (byte)'1', (byte)'.', (byte)'2', (byte)'.', (byte)'3', 0, 0 };
+            byte[] version = Pictures.VersionRecord("1.2.3");
 
             Writer writer = new Writer();
             writer.addExeFile(exe);

@@ -65,6 +65,20 @@ struct scsi_pass_through_direct {
 static int board_fd = -1;
 static char board_path[4096];
 
+/* Erases len bytes of the file from at (erased flash reads 0xFF); 0 on success. */
+static int erase_range(int fd, off_t at, uint32_t len)
+{
+    static uint8_t erased[0x10000];
+    memset(erased, 0xFF, sizeof erased);
+    for (uint32_t done = 0; done < len; ) {
+        uint32_t n = len - done < sizeof erased ? len - done : sizeof erased;
+        if (pwrite(fd, erased, n, at + done) != (ssize_t)n)
+            return -1;
+        done += n;
+    }
+    return 0;
+}
+
 /* Opens the board that the setting names, once while it names the same file; a missing or
  * short file becomes a blank board. */
 static int open_board(void)
@@ -82,10 +96,7 @@ static int open_board(void)
     if (fd < 0)
         return -1;
     if (fstat(fd, &st) == 0 && st.st_size < BOARD_FILE_SIZE) {
-        static uint8_t erased[0x10000];
-        memset(erased, 0xFF, sizeof erased);
-        for (off_t at = 0; at < MODE_OFFSET; at += sizeof erased)
-            pwrite(fd, erased, sizeof erased, at);
+        erase_range(fd, 0, MODE_OFFSET);
         uint8_t mode = MODE_IAP;
         pwrite(fd, &mode, 1, MODE_OFFSET);
     }
@@ -164,20 +175,11 @@ static uint8_t board_command(int fd, struct scsi_pass_through_direct *sptd)
         if (at < 0 || data == NULL || transfer < len)
             return SCSI_CHECK_CONDITION;
         return pread(fd, data, len, at) == (ssize_t)len ? SCSI_GOOD : SCSI_CHECK_CONDITION;
-    case 0xF5: { /* erase */
-        static uint8_t erased[0x10000];
+    case 0xF5: /* erase */
         at = flash_offset(internal, offset, len);
-        if (at < 0)
+        if (at < 0 || erase_range(fd, at, len) != 0)
             return SCSI_CHECK_CONDITION;
-        memset(erased, 0xFF, sizeof erased);
-        for (uint32_t done = 0; done < len; ) {
-            uint32_t n = len - done < sizeof erased ? len - done : sizeof erased;
-            if (pwrite(fd, erased, n, at + done) != (ssize_t)n)
-                return SCSI_CHECK_CONDITION;
-            done += n;
-        }
         return SCSI_GOOD;
-    }
     case 0xF6: { /* reboot: 1 = into IAP mode, 0 = into the AP, if there is one */
         uint8_t mode = MODE_IAP;
         if (offset == 0) {
