@@ -16,7 +16,7 @@ namespace PrisaTor.Tests
         /// <summary>
         /// A board that runs an AP (normal mode).
         /// </summary>
-        static void ProgramAndStartAp()
+        internal static void ProgramAndStartAp()
         {
             LCDPlatform lcd = new LCDPlatform();
             lcd.APBinData = Ap;
@@ -52,6 +52,36 @@ namespace PrisaTor.Tests
                 Assert.Equal(image, lcd.readExtFlash(0, (uint)image.Length, 0x10000, null));
                 Assert.Equal("1.2.3", lcd.getVersion());
                 lcd.closeDevice();
+            }
+        }
+
+        [Fact]
+        public void FlashCallsKeepToTheirRangeAndReportFailures()
+        {
+            using (new TestBoard())
+            {
+                HT32F board = new HT32F();
+                byte[] data = Enumerable.Range(0, 0x3000).Select(i => (byte)(i % 251)).ToArray();
+                Assert.True(board.programExtFlash(0x10000, 0x13000, 0x1000, data, null));
+                Assert.Equal(data, board.readExtFlash(0x10000, 0x13000, 0x1000, null));
+                // 5000 bytes from 0x10000 erase two whole blocks, up to 0x12000 and no further.
+                Assert.True(board.eraseExtFlash(0x10000, 0x10000 + 5000, 0x1000, null));
+                byte[] back = board.readExtFlash(0x10000, 0x13000, 0x1000, null);
+                Assert.All(back.Take(0x2000), b => Assert.Equal(0xFF, b));
+                Assert.Equal(data.Skip(0x2000), back.Skip(0x2000));
+                Assert.True(board.programExtFlash(0x20000, 0x20000 + 100, data));
+                Assert.Equal(data.Take(100), board.readExtFlash(0x20000, 0x20000 + 100, 0x1000, null));
+
+                Assert.True(board.programFlash(0x6000, 0x6000 + 100, data, null));
+                byte[] other = data.Take(100).ToArray();
+                other[99] ^= 1;
+                Assert.False(board.verify(false, 0x6000, 100, other, null));
+                File.Delete("BinFile.bin");
+                File.Delete("ErrorFile.bin");
+
+                // The board is unplugged: the command fails.
+                Environment.SetEnvironmentVariable("PRISATOR_BOARD", null);
+                Assert.False(board.readFlash(0x6000, 0x6000 + 100, new byte[100]));
             }
         }
 
@@ -200,6 +230,13 @@ namespace PrisaTor.Tests
                 Ui.Call(form, "WndProc", arrival);
 
                 Assert.True(Ui.Pump(() => state.Text == Lable.USB_connected));
+
+                // While a download runs, a device change leaves Download off.
+                Ui.Call(form, "setUpdateStatus", true);
+                Ui.Call(form, "WndProc", arrival);
+                Assert.True(Ui.Pump(() => !Ui.Get<System.Threading.Thread>(form, "thread_usb").IsAlive));
+                Assert.False(Ui.Find<Button>(form, "m_ctlDownload").Enabled);
+                Ui.Call(form, "setUpdateStatus", false);
                 Forms.Close(form);
             }
         }

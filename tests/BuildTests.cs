@@ -96,7 +96,7 @@ namespace PrisaTor.Tests
                 options.compressRLE2.Checked = true;
             });
 
-            AssertSingle(Build(form), 5, 1, 3, new byte[] { 0x85, 0x00, 0xF8 });
+            AssertSingle(Build(form), 5, 1, 4, new byte[] { 0x85, 0x00, 0xF8 });
         }
 
         [Fact]

@@ -59,7 +59,23 @@ namespace PrisaTor.Tests
         {
             ushort[] run = Enumerable.Repeat((ushort)0x1234, 300).ToArray();
             Assert.Equal(new byte[] { 0x2C, 0x81, 0x34, 0x12 }, Bytes(new Compress_RLE().compress(run)));
-            Assert.Equal(new byte[] { 0xAC, 0xAD, 0x80, 0x34, 0x12 }, Bytes(new Compress_RLE2().compress(run)));
+            Assert.Equal(new byte[] { 0xFF, 0xAD, 0x00, 0x34, 0x12 }, Bytes(new Compress_RLE2().compress(run)));
+
+            // RLE2: 200 raw pixels start with the long-form marker 127, then 200 - 127.
+            ushort[] raw = Enumerable.Range(0, 200).Select(i => (ushort)(i % 2)).ToArray();
+            Assert.Equal(new byte[] { 0x7F, 0x49, 0x00, 0x00, 0x00, 0x01, 0x00 }, Bytes(new Compress_RLE2().compress(raw)).Take(7).ToArray());
+        }
+
+        [Fact]
+        public void DecompressingABinKeepsItsTable()
+        {
+            byte[] table = { 1, 0, 15, 0, 0, 0, 4, 0, 1, 0, 3, 0 };
+            string bin = Path.Combine(Path.GetTempPath(), "prisator-rle.bin");
+            File.WriteAllBytes(bin, table.Concat(new byte[] { 4, 0x80, 7, 0 }).ToArray());
+
+            byte[] back = Bytes(new Decompress_RLE().decompress(bin));
+
+            Assert.Equal(table.Concat(new byte[] { 7, 0, 7, 0, 7, 0, 7, 0 }), back);
         }
     }
 }

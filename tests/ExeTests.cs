@@ -24,6 +24,10 @@ namespace PrisaTor.Tests
             Forms.AddPictures(form, Pictures.Make("logo.png", 10, 6, (x, y) => Pictures.Colors[(x + y) % 6]));
             form.Show();
             Ui.Set(form, "m_sAPFilePath", apFolder);
+            // With a board shown as connected the list is still converted, over an old .bin.
+            Ui.Find<Label>(form, "m_labelDevInfo").Text = Lable.USB_connected;
+            form.m_sFilePath = Path.Combine(Pictures.Folder, "old.bin");
+            File.WriteAllBytes(form.m_sFilePath, new byte[] { 9, 9, 9 });
 
             Ui.WhileModal(dialog =>
             {
@@ -52,9 +56,31 @@ namespace PrisaTor.Tests
             Reader reader = Reader.getInstance(exe);
             Reader.platformReader = null;
             Assert.Equal(File.ReadAllBytes(form.m_sFilePath), reader.getBinData(0));
+            Assert.Equal(10, BitConverter.ToUInt16(reader.getBinData(0), 6));
             Assert.Equal(Ap, reader.getBinData(1));
             Assert.Equal(Version, reader.getBinData(2));
             Forms.Close(form);
+        }
+
+        [Fact]
+        public void ASecondDownloaderClosesAndLeavesTheBoardAlone()
+        {
+            using (new TestBoard())
+            {
+                BoardTests.ProgramAndStartAp();
+                new HT32F().rebootDevice(1);
+                Reader.platformReader = null;
+                TinyProgrammer first = new TinyProgrammer();
+                first.Show();
+
+                TinyProgrammer second = new TinyProgrammer();
+                Ui.WhileModal(box => box.Close(), () => second.Show());
+                Ui.Pump(() => second.IsDisposed);
+
+                Assert.True(new HT32F().isIAPMode());
+                Forms.Close(first);
+                Reader.platformReader = null;
+            }
         }
 
         [Fact]

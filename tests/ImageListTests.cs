@@ -59,7 +59,7 @@ namespace PrisaTor.Tests
             if (Directory.Exists(tmp))
                 Directory.Delete(tmp, true);
             Form1 form = Forms.NewForm1();
-            Forms.AddPictures(form, Pictures.Make("wide.png", 40, 20, (x, y) => Pictures.Colors[x % 6]));
+            Forms.AddPictures(form, Pictures.Make("wide.png", 40, 20, (x, y) => y < 10 ? Color.Red : Color.Blue));
             form.Show();
             ListBox list = Ui.Find<ListBox>(form, "m_ctlImage");
             list.SelectedIndex = 0;
@@ -75,6 +75,8 @@ namespace PrisaTor.Tests
             using (Bitmap edited = new Bitmap(form.maps["wide.png"]))
             {
                 Assert.Equal(new Size(20, 40), edited.Size);
+                // Turned clockwise: the bottom-left corner comes to the top left.
+                Assert.Equal(Color.Blue.ToArgb(), edited.GetPixel(0, 0).ToArgb());
             }
             Ui.Call(form, "m_ctlImage_Click", list, EventArgs.Empty);
             Assert.EndsWith("Width:20\r\nHeight:40", Ui.Find<Label>(form, "m_labelImageInfo").Text);

@@ -113,7 +113,7 @@ namespace PrisaTor
         /// This shows the option dialog and then asks for the input files. It returns false on any
         /// cancel, in which case nothing is started.
         /// </summary>
-        private bool getParameter()
+        private bool getParameter(bool isExe)
         {
             byte[] bStr = new byte[1024 * 1024];
             Array.Clear(bStr, 0, bStr.Length);
@@ -130,7 +130,8 @@ namespace PrisaTor
             }
 
             // With file type 1, a ready-made bin file is loaded as is. Otherwise the image list is
-            // converted now, but only while the label does not show a connected device.
+            // converted now for an exe, and for a download only while the label does not show a
+            // connected device (the download thread converts it then).
             if (m_bIsDownload == 1)
             {
                 if (m_iFileType == 1)
@@ -158,7 +159,7 @@ namespace PrisaTor
                 }
 
                 //only LCD Need to convert bmp
-                else if (!m_labelDevInfo.Text.Equals(Lable.USB_connected) && m_ctlImage.Items.Count > 0 &&BuildData() != 0)
+                else if ((isExe || !m_labelDevInfo.Text.Equals(Lable.USB_connected)) && m_ctlImage.Items.Count > 0 &&BuildData() != 0)
                 {
                     updateInfoText(Lable.Convet_Fault);
                     return false;
@@ -194,7 +195,7 @@ namespace PrisaTor
         }
         private void IDB_TEST4_Click(object sender, EventArgs e)
         {
-            if (!getParameter())
+            if (!getParameter(false))
             {
                 return;
             }
@@ -222,6 +223,7 @@ namespace PrisaTor
                 {
                     bConnect.Enabled = true;
                     m_ctlDownload.Enabled = false;
+                    m_lcdDevice.closeDevice();
                     return 0xfe;
                 }
                 else
@@ -323,6 +325,7 @@ namespace PrisaTor
 
                 BinaryReader brBin = new BinaryReader(File.OpenRead(m_sAPFilePath));
                 byte[] apData = brBin.ReadBytes((int)brBin.BaseStream.Length);
+                brBin.Close();
 
                 m_lcdDevice.APBinData = apData;
             }
@@ -423,12 +426,13 @@ namespace PrisaTor
             }
             
             // With Entry_AP set, the device is asked to reboot after programming. A failed reboot
-            // returns before closeDevice is called.
+            // returns early, after closing the device.
             if (m_bIsEntryAP == 1)
             {
                 if (!m_lcdDevice.rebootDevice(0))
                 {
                     setUpdateStatus(false);
+                    m_lcdDevice.closeDevice();
                     return;
                 }
             }
@@ -449,8 +453,10 @@ namespace PrisaTor
             uint dwCodOffset = 0x400;
             BinaryReader brBin = new BinaryReader(File.OpenRead("32021AP.bin"));
             byte[] apData = brBin.ReadBytes((int)brBin.BaseStream.Length);
+            brBin.Close();
             BinaryReader bmp = new BinaryReader(File.OpenRead("bmp.bin"));
             byte[] bmpData = bmp.ReadBytes((int)bmp.BaseStream.Length);
+            bmp.Close();
 
             m_lcdDevice.programFlash(dwCodAddr, dwCodAddr + (uint)bmpData.Length, bmpData, this);
             m_lcdDevice.programFlash(dwCodAddr+dwCodOffset, dwCodAddr + dwCodOffset + (uint)apData.Length, apData, this);
@@ -790,7 +796,9 @@ namespace PrisaTor
                 Bitmap Bmptmp = (Bitmap)Image.FromFile(openFileDialog.FileName);
                 
                 Size size = new Size(800, 480);
-                Bmptmp = ResizeImage(Bmptmp, size);
+                Bitmap source = Bmptmp;
+                Bmptmp = ResizeImage(source, size);
+                source.Dispose();
 
                 SaveBitmap(Bmptmp, "image.bmp");
             }            
@@ -1100,7 +1108,7 @@ namespace PrisaTor
 
         void generateExe(object data)
         {
-            if (!getParameter())
+            if (!getParameter(true))
             {
                 return;
             }
@@ -1904,7 +1912,7 @@ namespace PrisaTor
             // Each row is written with width % 4 extra bytes, and the whole buffer has 2 more
             // bytes at the end. The file size field counts these bytes after the 54 header bytes.
             int dataSize = height * (width * 3 + width % 4) + 2;
-            using (Stream fs = new FileStream(sPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            using (Stream fs = new FileStream(sPath, FileMode.Create, FileAccess.ReadWrite))
             {
                 using (BinaryWriter writer = new BinaryWriter(fs))
                 {
@@ -1988,6 +1996,12 @@ namespace PrisaTor
 
         private void updateUSBStatus()
         {
+            // While a download runs the device belongs to its thread; setUpdateStatus(false)
+            // restores the buttons afterwards.
+            if (isUpdating)
+            {
+                return;
+            }
             if (FindDevice() == 0)
             {
                 m_labelDevInfo.Text = Lable.USB_connected;

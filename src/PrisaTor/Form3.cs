@@ -87,9 +87,12 @@ namespace PrisaTor
             this.m_sImagePath1 = mainForm.m_sImagePath;
             this.m_sImagePath2 = mainForm.maps[this.m_sImagePath1];
 
-            // Image.FromFile keeps the source file open until bm is disposed, so the file it came
-            // from cannot be overwritten while this dialog is open.
-            bm = (Bitmap)Image.FromFile(this.m_sImagePath2);
+            // The picture is copied out of the file and the file is closed again, so OK can save
+            // over it when it is already the edited copy.
+            using (Image image = Image.FromFile(this.m_sImagePath2))
+            {
+                bm = new Bitmap(image);
+            }
             string s = this.m_sImagePath2;
             this.m_labelImageDesc.Text = s;
             s = bm.Width.ToString() + " x " + bm.Height.ToString();
@@ -113,9 +116,9 @@ namespace PrisaTor
         {
             if (bm != null)
             {
-                // Rotate90FlipX swaps width and height, so the size label is refreshed after every
-                // press.
-                bm.RotateFlip(RotateFlipType.Rotate90FlipX);
+                // Each press turns the picture 90 degrees clockwise. That swaps width and height, so
+                // the size label is refreshed after every press.
+                bm.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 m_pictureBox1.Image = bm;
                 string s = bm.Width.ToString() + " x " + bm.Height.ToString();
                 this.m_labelImageSize.Text = s;
@@ -129,9 +132,9 @@ namespace PrisaTor
                 // Rotate180FlipX equals a vertical flip, so two presses give back the original
                 // orientation.
                 bm.RotateFlip(RotateFlipType.Rotate180FlipX);
-                // Mirror forces Zoom mode without updating m_bIsZoom, so the next Zoom press sets
-                // Zoom again instead of switching back to Normal.
+                // Mirror switches to Zoom mode, so the next Zoom press switches back to Normal.
                 m_pictureBox1.SizeMode = PictureBoxSizeMode.Zoom;
+                m_bIsZoom = 1;
                 m_pictureBox1.Image = bm;
                 string s = bm.Width.ToString() + " x " + bm.Height.ToString();
                 this.m_labelImageSize.Text = s;
@@ -231,8 +234,7 @@ namespace PrisaTor
                     bmap.SetPixel(i, j, Color.FromArgb((byte)cR, (byte)cG, (byte)cB));
                 }
             }
-            // Returns a second copy, so the working bitmap bmap is not returned itself.
-            return (Bitmap)bmap.Clone();
+            return bmap;
         }
 
         private void m_ctlImageOK_Click(object sender, EventArgs e)

@@ -102,10 +102,10 @@ namespace PrisaTor
             {
                 if ((j % 16) == 0)
                 {
-                    // i counts rows, not bytes, so the label in front of each 16-byte line is the
-                    // row number; e.g. the line holding bytes 0x20-0x2F is labelled 0x00000002.
-                    // The offset parameter is not used.
-                    s = String.Format("\r\n0x{0,2:X8}\t", i);
+                    // i counts rows, so the label in front of each 16-byte line is offset plus
+                    // 16 times the row; e.g. with offset 0 the line holding bytes 0x20-0x2F is
+                    // labelled 0x00000020.
+                    s = String.Format("\r\n0x{0,2:X8}\t", offset + i * 16);
                     i++;
                     m_richTextBox1.SelectionColor = Color.Red;
                     this.m_richTextBox1.AppendText(s);
@@ -181,28 +181,35 @@ namespace PrisaTor
             data[3] = (byte)((crc >> 8) & 0xFF);
 
             // Element 0 gets the handle found by FindHidFirstDevice and is the only one used for
-            // I/O; element 1 gets the OpenDeviceI result, which is never read or closed.
+            // I/O; element 1 gets the OpenDeviceI result, which is only closed again.
             uint[] pdwDeviceHandle = new uint[2];
             HT_FindHidFirstDevice(mainForm.m_wVID, mainForm.m_wPID, pdwDeviceHandle);
             // Note that the argument order is the same as above (VID then PID), even though
             // OpenDeviceI names its parameters vendor then product.
             pdwDeviceHandle[1] = HT_OpenDeviceI(mainForm.m_wVID, mainForm.m_wPID);
 
-            // Execute command
-            if (pdwDeviceHandle[0] != 0)
+            // Execute command; both handles are closed again whatever the outcome.
+            try
             {
-                uint bRet = HT_WriteUSB(pdwDeviceHandle[0], data, (uint)data.Length);
-                if (bRet != 0)
+                if (pdwDeviceHandle[0] != 0)
                 {
-                    byte[] pData = new byte[69];
-                    // The reply buffer is 69 bytes, which is larger than the 64-byte command.
-                    bRet = HT_GetInputReport(pdwDeviceHandle[0], pData, (uint)pData.Length);
+                    uint bRet = HT_WriteUSB(pdwDeviceHandle[0], data, (uint)data.Length);
                     if (bRet != 0)
                     {
-                        // Get result
-                        if (pData[1] == 0x4F)
+                        byte[] pData = new byte[69];
+                        // The reply buffer is 69 bytes, which is larger than the 64-byte command.
+                        bRet = HT_GetInputReport(pdwDeviceHandle[0], pData, (uint)pData.Length);
+                        if (bRet != 0)
                         {
-                            return true;
+                            // Get result
+                            if (pData[1] == 0x4F)
+                            {
+                                return true;
+                            }
+                            else
+                            {
+                                return false;
+                            }
                         }
                         else
                         {
@@ -219,9 +226,10 @@ namespace PrisaTor
                     return false;
                 }
             }
-            else
+            finally
             {
-                return false;
+                if (pdwDeviceHandle[0] != 0) HT_CloseDevice(pdwDeviceHandle[0]);
+                if (pdwDeviceHandle[1] != 0) HT_CloseDevice(pdwDeviceHandle[1]);
             }
         }
 
@@ -276,20 +284,27 @@ namespace PrisaTor
             HT_FindHidFirstDevice(mainForm.m_wVID, mainForm.m_wPID, pdwDeviceHandle);
             pdwDeviceHandle[1] = HT_OpenDeviceI(mainForm.m_wVID, mainForm.m_wPID);
 
-            // Execute command
-            if (pdwDeviceHandle[0] != 0)
+            // Execute command; both handles are closed again whatever the outcome.
+            try
             {
-                uint bRet = HT_WriteUSB(pdwDeviceHandle[0], cmdData, (uint)cmdData.Length);
-                if (bRet != 0)
+                if (pdwDeviceHandle[0] != 0)
                 {
-                    byte[] pData = new byte[69];
-                    bRet = HT_GetInputReport(pdwDeviceHandle[0], pData, (uint)pData.Length);
+                    uint bRet = HT_WriteUSB(pdwDeviceHandle[0], cmdData, (uint)cmdData.Length);
                     if (bRet != 0)
                     {
-                        // Get result
-                        if (pData[1] == 0x4F)
+                        byte[] pData = new byte[69];
+                        bRet = HT_GetInputReport(pdwDeviceHandle[0], pData, (uint)pData.Length);
+                        if (bRet != 0)
                         {
-                            return true;
+                            // Get result
+                            if (pData[1] == 0x4F)
+                            {
+                                return true;
+                            }
+                            else
+                            {
+                                return false;
+                            }
                         }
                         else
                         {
@@ -306,9 +321,10 @@ namespace PrisaTor
                     return false;
                 }
             }
-            else
+            finally
             {
-                return false;
+                if (pdwDeviceHandle[0] != 0) HT_CloseDevice(pdwDeviceHandle[0]);
+                if (pdwDeviceHandle[1] != 0) HT_CloseDevice(pdwDeviceHandle[1]);
             }
         }
 
@@ -372,15 +388,19 @@ namespace PrisaTor
             FileStream fs = File.OpenRead(@"d:\AP.bin");
             BinaryReader ss = new BinaryReader(fs);
             byte[] buffer = ss.ReadBytes((int)ss.BaseStream.Length);
+            ss.Close();
 
             fs = File.OpenRead(@"d:\Ver.bin");
             ss = new BinaryReader(fs);
             byte[] verBuffer = ss.ReadBytes((int)ss.BaseStream.Length);
-            programMCUFlash(srcAddr, srcAddr + (uint)verBuffer.Length, verBuffer);
+            ss.Close();
+            if (!programMCUFlash(srcAddr, srcAddr + (uint)verBuffer.Length, verBuffer))
+                return;
 
-            programMCUFlash(srcAddr + fileLen, srcAddr + fileLen + (uint)buffer.Length, buffer);
+            if (!programMCUFlash(srcAddr + fileLen, srcAddr + fileLen + (uint)buffer.Length, buffer))
+                return;
 
-            // Restart system
+            // Restart system, only after both images went in
             sendCmd(0x04, 0x00, 0x00, 0x00);
         }
 

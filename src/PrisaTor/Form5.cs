@@ -199,8 +199,9 @@ namespace PrisaTor
         /// </summary>
         private void SetToolTip()
         {
-            // A new ToolTip is created on each Load and is not added to the components container.
+            // A new ToolTip is created on each Load and is disposed when the dialog closes.
             ToolTip mToolTip = new ToolTip();
+            this.FormClosed += delegate { mToolTip.Dispose(); };
             // Tips appear after 1 s, stay for 10 s, and take 0.5 s to show again when the pointer
             // moves to another control.
             mToolTip.AutoPopDelay = 10000;

@@ -39,14 +39,17 @@ namespace PrisaTor
         /// <summary>
         /// Asks the device for 32 bytes: a little-endian device id at offset 0 and the version
         /// address at offset 4. The device is accepted only if the top 16 bits of the id are 0x0376
-        /// and the address is in 1..0x100000. If the check fails, the device is closed and
-        /// versionAddress is set to 0.
+        /// and the address is in 1..0x100000. If the command or the check fails, the device is
+        /// closed; a failed check also sets versionAddress to 0.
         /// </summary>
         private bool isDeviceIdAvaliable()
         {
             byte[] d = new byte[32];
             if (!sendCmd((byte)0xf2, (byte)0xc1, 0, (UInt32)d.Length, d))
+            {
+                this.closeDevice();
                 return false;
+            }
 
             UInt32 devId = BitConverter.ToUInt32(d, 0);
             versionAddress = BitConverter.ToUInt32(d, 4);
@@ -176,10 +179,10 @@ namespace PrisaTor
 
             // If the range is not a whole number of blocks, end is moved up. For example, start 0,
             // end 5000 and block size 4096 give end 8192. With start 4096, end 5000 and block size
-            // 4096, end becomes 12288.
+            // 4096, end becomes 8192.
             if (((end - start) % blockSize) != 0)
             {
-                end = (((end / blockSize) + 1) * blockSize) + start;
+                end = ((((end - start) / blockSize) + 1) * blockSize) + start;
             }
             for (UInt32 i = start; i < end; i += blockSize)
             {
@@ -207,8 +210,8 @@ namespace PrisaTor
         {
             if (eraseFlash(start, end, p))
             {
-                // Writes in 64-byte chunks after the range has been erased. Progress is reported
-                // as the chunk index, not as a percentage.
+                // Writes in 64-byte chunks after the range has been erased. Progress is the
+                // percentage already written when the chunk is sent.
                 Byte[] temp = new Byte[64];
                 for (int i = 0; i < flashData.Length; )
                 {
@@ -235,7 +238,7 @@ namespace PrisaTor
                     bool r = sendCmd(243, 0x41, begin, endAddr - begin, temp);
                     if (p != null)
                     {
-                        p.updateProgress(i / temp.Length, STAGE_OTHER);
+                        p.updateProgress((int)(i * 100L / flashData.Length), STAGE_OTHER);
                     }
                     if (!r)
                     {
@@ -269,8 +272,8 @@ namespace PrisaTor
                 if (writeLen < blockSize)
                 {
                     Array.Copy(flashData, bufferOffset, temp, 0, writeLen);
-                    // The offset sent is the offset within flashData; start and end are not used.
-                    if (!sendCmd(243, 64, (uint)bufferOffset, (uint)writeLen, temp))
+                    // The address sent is start plus the offset within flashData; end is not used.
+                    if (!sendCmd(243, 64, start + (uint)bufferOffset, (uint)writeLen, temp))
                     {
                         return false;
                     }
@@ -281,7 +284,7 @@ namespace PrisaTor
                 {
                     writeLen = writeLen - (int)blockSize;
                     Array.Copy(flashData, bufferOffset, temp, 0, blockSize);
-                    if (!sendCmd(243, 64, (uint)bufferOffset, blockSize, temp))
+                    if (!sendCmd(243, 64, start + (uint)bufferOffset, blockSize, temp))
                     {
                         return false;
                     }
@@ -341,10 +344,8 @@ namespace PrisaTor
 
         public bool programExtFlash(UInt32 start, UInt32 end, Byte[] flashData)
         {
-            Byte[] temp = new Byte[end - start];
-            // Only a read is issued, and the length sent is end rather than end - start. flashData
-            // is not used.
-            if (!sendCmd(244, 0xc0, start, end, temp))
+            // One write of end - start bytes from flashData, which must hold at least that many.
+            if (!sendCmd(243, 64, start, end - start, flashData))
                 return false;
             else
                 return true;
@@ -527,15 +528,14 @@ namespace PrisaTor
             }
             else
             {
-                // Internal flash is read in 1 KiB blocks. data is then compared only up to its
-                // second-to-last byte, so a difference in the last byte is not found.
+                // Internal flash is read in 1 KiB blocks, and every byte of data is compared.
                 databuffer = readFlash(start_addr, (UInt32)start_addr + length, 0x400, p);
                 if (databuffer == null)
                 {
                     return false;
                 }
                 int tVerifyResult = 0;
-                for (int i = 0; i < data.Length - 1; i++)
+                for (int i = 0; i < data.Length; i++)
                 {
                     if (data[i] != databuffer[i])
                     {

@@ -205,7 +205,7 @@ namespace PrisaTor
                                          Assembly.GetExecutingAssembly(), typeof(GuidAttribute))).Value;
 
             // newInstance is false when another process already owns the mutex; this copy then
-            // closes without owning it.
+            // closes without owning it and leaves the device alone.
             mutex = new Mutex(true, myKey, out newInstance);
             if (!newInstance)
             {
@@ -213,6 +213,7 @@ namespace PrisaTor
                 MessageBox.Show("The Program is already executing! " + Assembly.GetExecutingAssembly().GetName().Name + " will now exit.");
                 mutex = null;
                 this.Close();
+                return;
             }
 
             //Get metadata.bin
@@ -325,6 +326,11 @@ namespace PrisaTor
                 mutex.ReleaseMutex();
                 mutex = null;
             }
+            else
+            {
+                // A copy that never owned the mutex leaves the device to the copy that does.
+                return;
+            }
 
             // On exit a device left in IAP mode is restarted with argument 0.
             HT32F lcd = new HT32F();
@@ -333,6 +339,7 @@ namespace PrisaTor
                 lcd.rebootDevice(0);
 
             }
+            lcd.closeDevice();
         }
 
         private void bProgram_Click_1(object sender, EventArgs e)

@@ -15,6 +15,7 @@ namespace PrisaTor.TC
             string path = System.Windows.Forms.Application.StartupPath + "\\CSkin.dll";
             BinaryReader br = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
             byte[] data0 = br.ReadBytes((int)br.BaseStream.Length);
+            br.Close();
 
             string app = System.Windows.Forms.Application.StartupPath + "\\AP\\AP.exe";
             PrisaTor.platform.Reader reader = PrisaTor.platform.Reader.getInstance(app);

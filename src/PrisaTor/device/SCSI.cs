@@ -106,7 +106,7 @@ namespace PrisaTor.device
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isAvailable()
         {
-            if (deviceHandle != null && !deviceHandle.IsInvalid)
+            if (deviceHandle != null && !deviceHandle.IsInvalid && !deviceHandle.IsClosed)
             {
                 return true;
             }
@@ -216,8 +216,8 @@ namespace PrisaTor.device
             IntPtr sptdStruct = Marshal.AllocHGlobal(sptdwbSize);
             Marshal.StructureToPtr(sptdwb, sptdStruct, false);
 
-            // The lock serialises commands on one handle across threads. The closed or invalid
-            // state is checked again inside the lock.
+            // The lock serialises commands on one handle across threads, retries included. The
+            // closed or invalid state is checked again inside the lock.
             lock (deviceHandle)
             {
                 if (deviceHandle.IsClosed || deviceHandle.IsInvalid)
@@ -235,25 +235,26 @@ namespace PrisaTor.device
                     sptdStruct, sptdwbSize,
                     sptdStruct, sptdwbSize,
                     ref length, IntPtr.Zero);
-            }
 
-            if (!rt)
-            {
-                int err = Marshal.GetLastWin32Error();
-                // Win32 error 31 (ERROR_GEN_FAILURE) repeats the same request with no limit and no
-                // delay. The loop stops on success or on any other error code.
-                while (err == 31)
+                if (!rt)
                 {
-                    rt = DeviceIoControl(
-                            deviceHandle,
-                            IOCTL_SCSI_PASS_THROUGH_DIRECT,
-                            sptdStruct, sptdwbSize,
-                            sptdStruct, sptdwbSize,
-                            ref length, IntPtr.Zero);
-                    if (rt)
-                        break;
+                    int err = Marshal.GetLastWin32Error();
+                    // Win32 error 31 (ERROR_GEN_FAILURE) repeats the same request, 10 ms apart, up
+                    // to 1000 times. The loop stops on success or on any other error code.
+                    for (int retry = 0; err == 31 && retry < 1000; retry++)
+                    {
+                        System.Threading.Thread.Sleep(10);
+                        rt = DeviceIoControl(
+                                deviceHandle,
+                                IOCTL_SCSI_PASS_THROUGH_DIRECT,
+                                sptdStruct, sptdwbSize,
+                                sptdStruct, sptdwbSize,
+                                ref length, IntPtr.Zero);
+                        if (rt)
+                            break;
 
-                    err = Marshal.GetLastWin32Error();
+                        err = Marshal.GetLastWin32Error();
+                    }
                 }
             }
             
@@ -266,8 +267,9 @@ namespace PrisaTor.device
             }
             Marshal.FreeHGlobal(sptdStruct);
 
-            // The result depends only on the SCSI status byte read back from the driver.
-            if (sptdwb.sptd.ScsiStatus != 0)
+            // A failed call fails the command; otherwise the SCSI status byte read back from the
+            // driver decides.
+            if (!rt || sptdwb.sptd.ScsiStatus != 0)
             {
                 return false;
             }

@@ -66,6 +66,8 @@ namespace PrisaTor.platform
 
                 }
             }
+            if (fs != null)
+                fs.Close();
         }
 
         /// <summary>

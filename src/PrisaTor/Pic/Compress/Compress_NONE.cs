@@ -36,6 +36,7 @@ namespace PrisaTor.Pic.Compress
             }
 
             ms.Write(temp, 0, temp.Length);
+            imageCompressedSize = (int)ms.Length;
             ms.Seek(0, SeekOrigin.Begin);
             temp = null;
             return ms;
@@ -50,6 +51,7 @@ namespace PrisaTor.Pic.Compress
             MemoryStream ms = new MemoryStream();
 
             ms.Write(src, 0, src.Length);
+            imageCompressedSize = (int)ms.Length;
             ms.Seek(0, SeekOrigin.Begin);
             return ms;
         }

@@ -113,6 +113,7 @@ namespace PrisaTor.Pic.Compress
                 ms.Write(srcBuf, 0, srcBuf.Length);
                 imageCompressedSize = (int)ms.Length;
                 srcBuf = null;
+                ms.Seek(0, SeekOrigin.Begin);
                 return (Stream)ms;
             }
             for (Int32 i = 0; i < src.Length; i++)

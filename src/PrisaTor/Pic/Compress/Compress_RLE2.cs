@@ -14,7 +14,7 @@ namespace PrisaTor.Pic.Compress
             set { imageCompressedSize_ = value; }
         }
 
-        private UInt16 imageFormat_ = 3;
+        private UInt16 imageFormat_ = 4;
         //数据压缩格式枚举 UInt16类型 数据格式
         public UInt16 imageFormat
         {
@@ -114,6 +114,7 @@ namespace PrisaTor.Pic.Compress
                 ms.Write(srcBuf, 0, srcBuf.Length);
                 imageCompressedSize = (int)ms.Length;
                 srcBuf = null;
+                ms.Seek(0, SeekOrigin.Begin);
                 return (Stream)ms;
             }
             for (Int32 i = 0; i < src.Length; i++)
@@ -139,9 +140,9 @@ namespace PrisaTor.Pic.Compress
                     else
                     {
                         byte[] buf = new byte[length * 2 + 3];
-                        buf[0] = (byte)length;
-                        // In the long form the count minus 127 follows in two bytes, low byte
-                        // first, and the raw pixels come after it.
+                        buf[0] = 127;
+                        // In the long form the first byte is 127 and the count minus 127 follows
+                        // in two bytes, low byte first, and the raw pixels come after it.
                         length -= 127;
                         buf[1] = (byte)length;
                         buf[2] = (byte)(length >> 8);
@@ -164,12 +165,12 @@ namespace PrisaTor.Pic.Compress
                     else
                     {
                         byte[] buf = new byte[5];
-                        buf[0] = (byte)(length | 0x80);
-                        // For runs of 127 or more, the count minus 127 follows with bit 0x8000
-                        // set, low byte first. A run of 300 stores 173 as bytes 0xAD 0x80.
+                        buf[0] = 127 | 0x80;
+                        // For runs of 127 or more, the first byte is 0xFF and the count minus 127
+                        // follows, low byte first. A run of 300 stores 173 as bytes 0xAD 0x00.
                         length -= 127;
-                        buf[1] = (byte)(length | 0x8000);
-                        buf[2] = (byte)((length | 0x8000) >> 8);
+                        buf[1] = (byte)length;
+                        buf[2] = (byte)(length >> 8);
                         s.sameBlock.Read(buf, 3, 2);
                         ms.Write(buf, 0, buf.Length);
                     }

@@ -59,8 +59,7 @@ namespace PrisaTor.Pic.Compress
             UInt32[] indexArray = new UInt32[lineCount];
             
             byte[] header = new byte[2 + lineCount * 10];
-            header[0] = data[0];
-            header[1] = data[1];
+            Array.Copy(data, header, header.Length);
 
             for (int i = 0; i < lineCount; i++)
             {
@@ -82,8 +81,7 @@ namespace PrisaTor.Pic.Compress
 
             ms.Write(dictionaryData, 0, dictionaryData.Length);
             ms.Seek(0, SeekOrigin.Begin);
-            // Overwrites the table written at the start. Only the two count bytes survive, and the
-            // lineCount*10 entry bytes become zero.
+            // Writes the table at the start again, count and entries as read.
             ms.Write(header, 0, header.Length);
             ms.Seek(0, SeekOrigin.Begin);
 

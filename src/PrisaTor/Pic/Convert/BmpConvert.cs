@@ -110,6 +110,7 @@ namespace PrisaTor.Pic.Convert
                     }
                 }
 
+                bmp.UnlockBits(srcBmpData);
                 bmp.Dispose();
                 bmp = null;
 
