@@ -12,7 +12,6 @@ namespace PrisaTor
     /// Variable for storing the information from the Form1
     private Form1 mainForm;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public Form2(Form1 mainForm)
     {
       // The main form must be stored before the form is shown, because the Load handler reads its
@@ -22,13 +21,11 @@ namespace PrisaTor
       this.Init();
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Init()
     {
       this.InitView();
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void InitView()
     {
       this.BackColor = System.Drawing.Color.FromArgb(244, 245, 246);
@@ -50,7 +47,6 @@ namespace PrisaTor
     ///<summary>
     /// Event handler for loading the form from the GUI
     ///<summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void Form2_Load(object sender, EventArgs e)
     {
       // Opening the dialog copies the main form's current options into the controls, so the user
@@ -61,7 +57,6 @@ namespace PrisaTor
     ///<summary>
     /// Eventhandler for the OK button event. Save the options and close the form
     ///<summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void m_ctlOptionOK_Click(object sender, EventArgs e)
     {
       // Options are written back only through OK, and before Close; closing the window any other
@@ -73,7 +68,6 @@ namespace PrisaTor
     ///<summary>
     /// Auxiliary function used to update each component's value
     ///<summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void UpdateComponent(uint bSaveAndValidate)
     {
       // A value of 1 copies the controls into the main form; any other value copies the main form
@@ -144,7 +138,6 @@ namespace PrisaTor
       }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void m_btnSaveBinPath_Click(object sender, EventArgs e)
     {
       new SaveFileDialog()
@@ -155,7 +148,6 @@ namespace PrisaTor
       }.ShowDialog();
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void m_btnLoadBinPath_Click(object sender, EventArgs e)
     {
     }
@@ -187,7 +179,6 @@ namespace PrisaTor
     /// Free resources
     ///<summary>
     ///<param name="disposing">TRUE if should free managed resources</param>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void Dispose(bool disposing)
     {
       // The container exists only if the designer created components, so it may be null.
@@ -199,7 +190,6 @@ namespace PrisaTor
     ///<summary>
     /// Required Method Using GUI. To modify, use GUI !
     ///<summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void InitializeComponent()
     {
       System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof (Form2));

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using Microsoft.Win32.SafeHandles;
 using System;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.device
 {
@@ -62,7 +61,6 @@ namespace PrisaTor.device
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
             public byte[] Cdb;
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public SCSI_PASS_THROUGH_DIRECT(UInt32 dataTransferLength)
             {
                 // Length is taken from the marshalled size rather than written as a constant, so
@@ -94,7 +92,6 @@ namespace PrisaTor.device
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
             public byte[] ucSenseBuf;
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public SCSI_PASS_THROUGH_DIRECT_WITH_BUFFER(UInt32 dataTransferLength)
             {
                 sptd = new SCSI_PASS_THROUGH_DIRECT(dataTransferLength);
@@ -103,7 +100,6 @@ namespace PrisaTor.device
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isAvailable()
         {
             if (deviceHandle != null && !deviceHandle.IsInvalid && !deviceHandle.IsClosed)
@@ -117,7 +113,6 @@ namespace PrisaTor.device
         /// Returns false when CreateFile fails. The failed handle is disposed, but the field still
         /// holds it.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool openDevice(string lpFileName)
         {
 
@@ -145,7 +140,6 @@ namespace PrisaTor.device
         /// <summary>
         /// Always reports true. sendCmd checks IsClosed under the lock before it uses the handle.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool closeDevice()
         {
             if (deviceHandle != null)
@@ -160,7 +154,6 @@ namespace PrisaTor.device
         /// len bytes, and bit 0 is copied into CDB byte 1. So 0xC0 reads len bytes, 0x40 writes len
         /// bytes, and 0x00 has no data phase.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool sendCmd(byte cmd,byte type,UInt32 offset,UInt32 len, byte[] lpBuffer)
         { 
             //cmd type offset len  

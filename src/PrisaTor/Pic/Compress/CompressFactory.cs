@@ -1,11 +1,9 @@
 using System;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Compress
 {
     class CompressFactory
     {
-       [MethodImpl(MethodImplOptions.NoInlining)]
         public ICompress createCompress(String type)
        {
            if (type.Equals("None", StringComparison.OrdinalIgnoreCase))

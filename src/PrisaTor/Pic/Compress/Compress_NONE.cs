@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Compress
 {
@@ -13,7 +12,6 @@ namespace PrisaTor.Pic.Compress
         private Int32 imageCompressedSize_;
         private UInt16 imageFormat_;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Compress_NONE()
         {
             imageFormat = 0x01;
@@ -23,7 +21,6 @@ namespace PrisaTor.Pic.Compress
         /// Writes each word low byte first, so 0xF800 becomes 00 F8. The stream is rewound so the
         /// caller reads from the start.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Stream compress(UInt16[] src)
         {
             MemoryStream ms = new MemoryStream();
@@ -45,7 +42,6 @@ namespace PrisaTor.Pic.Compress
         /// <summary>
         /// Copies the bytes unchanged, and the stream is rewound for reading.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Stream compress(byte[] src)
         {
             MemoryStream ms = new MemoryStream();
@@ -58,12 +54,10 @@ namespace PrisaTor.Pic.Compress
 
         public Int32 imageCompressedSize
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageCompressedSize_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageCompressedSize_ = value;
@@ -72,12 +66,10 @@ namespace PrisaTor.Pic.Compress
 
         public UInt16 imageFormat
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageFormat_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageFormat_ = value;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Compress
 {
@@ -9,7 +8,6 @@ namespace PrisaTor.Pic.Compress
     /// </summary>
     class Decompress_RLE : IDecompress
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Stream decompress(UInt16[] compressData)
         {
             MemoryStream ms = new MemoryStream();
@@ -45,7 +43,6 @@ namespace PrisaTor.Pic.Compress
             return ms;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Stream decompress(String filename)
         {
             System.IO.FileStream fs = System.IO.File.Open(filename, FileMode.Open);

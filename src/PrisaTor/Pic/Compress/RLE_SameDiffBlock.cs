@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Compress
 {
@@ -13,7 +12,6 @@ namespace PrisaTor.Pic.Compress
         private Stream sameBlock_;
         private Stream diffBlock_;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public RLE_SameDiffBlock(UInt16[] src, int sameIndex, int sameLenght)
         {
             sameBlock = new MemoryStream();
@@ -51,12 +49,10 @@ namespace PrisaTor.Pic.Compress
 
         public Stream sameBlock
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.sameBlock_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.sameBlock_ = value;
@@ -65,12 +61,10 @@ namespace PrisaTor.Pic.Compress
 
         public Stream diffBlock
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.diffBlock_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.diffBlock_ = value;

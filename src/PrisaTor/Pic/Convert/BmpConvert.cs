@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using PrisaTor.Pic.Compress;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Convert
 {
@@ -20,7 +19,6 @@ namespace PrisaTor.Pic.Convert
         private Int32 imageHeight_;
         private UInt16 imageFormat_;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Boolean setPicConfig(IPicConfig config)
         {
             this.config = config;
@@ -32,7 +30,6 @@ namespace PrisaTor.Pic.Convert
         /// Returns null when no config has been set. Width and height describe the image after any
         /// resize.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Stream getConvertedData(ICompress icp)
         {
             // The compressor's format tag is copied so callers can read it from the converter.
@@ -149,13 +146,11 @@ namespace PrisaTor.Pic.Convert
 
         public Int32 imageConvertedSize
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageConvertedSize_;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageConvertedSize_ = value;
@@ -163,13 +158,11 @@ namespace PrisaTor.Pic.Convert
         }
         public Int32 imageWidth
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageWidth_;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageWidth_ = value;
@@ -177,12 +170,10 @@ namespace PrisaTor.Pic.Convert
         }
         public Int32 imageHeight
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageHeight_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageHeight_ = value;
@@ -190,13 +181,11 @@ namespace PrisaTor.Pic.Convert
         }
         public UInt16 imageFormat
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.imageFormat_;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.imageFormat_ = value;

@@ -1,6 +1,5 @@
 using System;
 using PrisaTor.Pic.Compress;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Convert
 {
@@ -9,7 +8,6 @@ namespace PrisaTor.Pic.Convert
     /// </summary>
     class PicConvertFactory
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IPicConvert createPicConvert(String type)
         {
             if (type.Equals("BMP888", StringComparison.OrdinalIgnoreCase))

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 namespace PrisaTor.Pic.Convert
 {
@@ -24,12 +23,10 @@ namespace PrisaTor.Pic.Convert
         /// </summary>
         public string filename
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.filename_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.filename_ = value;
@@ -38,12 +35,10 @@ namespace PrisaTor.Pic.Convert
 
         public string format
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.format_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.format_ = value;
@@ -52,12 +47,10 @@ namespace PrisaTor.Pic.Convert
 
         public string compress
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.compress_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.compress_ = value;
@@ -66,12 +59,10 @@ namespace PrisaTor.Pic.Convert
         
         public Boolean isHeaderAdd
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.isHeaderAdd_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.isHeaderAdd_ = value;
@@ -84,12 +75,10 @@ namespace PrisaTor.Pic.Convert
         /// </summary>
         public Boolean isMSBFirst
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.isMSBFirst_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.isMSBFirst_ = value;
@@ -102,12 +91,10 @@ namespace PrisaTor.Pic.Convert
         /// </summary>
         public Boolean isResizeAll
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.isResizeAll_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.isResizeAll_ = value;
@@ -116,12 +103,10 @@ namespace PrisaTor.Pic.Convert
 
         public Int32 resizeWidth
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.resizeWidth_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.resizeWidth_ = value;
@@ -129,12 +114,10 @@ namespace PrisaTor.Pic.Convert
         }
         public Int32 resizeHeight
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.resizeHeight_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.resizeHeight_ = value;
@@ -146,12 +129,10 @@ namespace PrisaTor.Pic.Convert
         /// </summary>
         public String outputType
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.outputType_;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.outputType_ = value;
