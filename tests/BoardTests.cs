@@ -141,7 +141,7 @@ namespace PrisaTor.Tests
                 form.m_tNewVersion = "1.2.3";
                 Ui.Set(form, "m_sAPFilePath", ap);
 
-                form.MyRequest1(form);
+                form.downloadThread(form);
 
                 Assert.Equal(Lable.Done, Ui.Find<Label>(form, "m_labelDevInfo").Text);
                 Assert.StartsWith(Lable.TotalTime + ": ", Ui.Find<Label>(form, "LInformation").Text);
@@ -168,7 +168,7 @@ namespace PrisaTor.Tests
                 form.m_pCodData = Enumerable.Range(0, 4096).Select(i => (byte)(i % 200)).ToArray();
                 form.m_DataX_len = 4096;
 
-                form.MyRequest1(form);
+                form.downloadThread(form);
 
                 LCDPlatform lcd = new LCDPlatform();
                 Assert.Equal(form.m_pCodData, lcd.readExtFlash(0, 4096, 0x10000, null));

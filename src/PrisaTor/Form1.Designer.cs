@@ -57,7 +57,7 @@ namespace PrisaTor
             resources.ApplyResources(this.m_ctlDownload, "m_ctlDownload");
             this.m_ctlDownload.Name = "m_ctlDownload";
             this.m_ctlDownload.UseVisualStyleBackColor = true;
-            this.m_ctlDownload.Click += new System.EventHandler(this.IDB_TEST4_Click);
+            this.m_ctlDownload.Click += new System.EventHandler(this.m_ctlDownload_Click);
             // 
             // m_labelDevInfo
             // 

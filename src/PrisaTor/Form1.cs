@@ -26,7 +26,7 @@ namespace PrisaTor
         private Form2 frm2;
         private Form5 frm5;
         public string m_sFilePath;
-        public string m_sImagePath;
+        public string m_sImageName;
         public UInt32 m_dwFileSize;
         public UInt32 m_DataX_len;
         public UInt32 m_bDbg;
@@ -193,7 +193,7 @@ namespace PrisaTor
             }
             return true;
         }
-        private void IDB_TEST4_Click(object sender, EventArgs e)
+        private void m_ctlDownload_Click(object sender, EventArgs e)
         {
             if (!getParameter(false))
             {
@@ -283,7 +283,7 @@ namespace PrisaTor
         /// Runs on the worker thread. UI changes go through the Invoke-based helpers, and the
         /// buttons are re-enabled on every exit path taken here.
         /// </summary>
-        public void MyRequest1(object data)
+        public void downloadThread(object data)
         {
             Form1 form1 = (Form1)data;
             PrisaTor.device.LCDPlatform m_lcdDevice = new PrisaTor.device.LCDPlatform();
@@ -808,11 +808,11 @@ namespace PrisaTor
         {
             try
             {
-                wt = new Thread(MyRequest1);
+                wt = new Thread(downloadThread);
             }
-            catch (System.Exception exception1)
+            catch (System.Exception ex)
             {
-                 MessageBox.Show(exception1.Message.ToString());
+                 MessageBox.Show(ex.Message.ToString());
             }
         }
 
@@ -912,7 +912,7 @@ namespace PrisaTor
             int curIndex = ((ListBox)sender).SelectedIndex;
             if (curIndex == -1) return;
 
-            m_sImagePath = m_ctlImage.Items[curIndex].ToString();
+            m_sImageName = m_ctlImage.Items[curIndex].ToString();
             new Form3(this).ShowDialog(this);
         }
                  

@@ -21,8 +21,8 @@ namespace PrisaTor
         private int width_b;
         private int height_b;
 
-        private string m_sImagePath1;
-        private string m_sImagePath2;
+        private string m_sImageName;
+        private string m_sImagePath;
 
         private System.Windows.Forms.PictureBox m_pictureBox1;
         private System.Windows.Forms.Button m_ctlRotate;
@@ -84,16 +84,16 @@ namespace PrisaTor
         {
             // The main form's maps entry for the selected path holds the file actually shown,
             // which is the latest saved edit if one exists, so later edits build on earlier ones.
-            this.m_sImagePath1 = mainForm.m_sImagePath;
-            this.m_sImagePath2 = mainForm.maps[this.m_sImagePath1];
+            this.m_sImageName = mainForm.m_sImageName;
+            this.m_sImagePath = mainForm.maps[this.m_sImageName];
 
             // The picture is copied out of the file and the file is closed again, so OK can save
             // over it when it is already the edited copy.
-            using (Image image = Image.FromFile(this.m_sImagePath2))
+            using (Image image = Image.FromFile(this.m_sImagePath))
             {
                 bm = new Bitmap(image);
             }
-            string s = this.m_sImagePath2;
+            string s = this.m_sImagePath;
             this.m_labelImageDesc.Text = s;
             s = bm.Width.ToString() + " x " + bm.Height.ToString();
             this.m_labelImageSize.Text = s;
@@ -242,11 +242,11 @@ namespace PrisaTor
             string sSourcePath = MakeAppDir("tmp");
             // Only the file name is kept, so the saved copy always ends in .bmp whatever the
             // source format; e.g. photo.png becomes tmp\photo.bmp.
-            string filename = Path.GetFileNameWithoutExtension(this.m_sImagePath2);
-            string extension = Path.GetExtension(this.m_sImagePath2);
+            string filename = Path.GetFileNameWithoutExtension(this.m_sImagePath);
+            string extension = Path.GetExtension(this.m_sImagePath);
             string sSourceFilename;
 
-            string ss = Path.GetFileNameWithoutExtension(this.m_sImagePath1);
+            string ss = Path.GetFileNameWithoutExtension(this.m_sImageName);
 
             int width = bm.Width;
             int height = bm.Height;
@@ -255,7 +255,7 @@ namespace PrisaTor
 
             // Points the map entry for the original path at the saved copy, so opening the same
             // image again shows the edited version.
-            mainForm.maps[this.m_sImagePath1] = this.m_sImagePath2 = sSourceFilename;
+            mainForm.maps[this.m_sImageName] = this.m_sImagePath = sSourceFilename;
             // bm is disposed here and again in FormClosed, which runs when Close is called on the
             // next line.
             bm.Dispose();

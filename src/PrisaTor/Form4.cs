@@ -50,7 +50,7 @@ namespace PrisaTor
         private void m_ctlUpload_Click(object sender, EventArgs e)
         {
             InitThread();
-            // The thread is kept on the main form and replaced on every press; MyRequest2 returns
+            // The thread is kept on the main form and replaced on every press; uploadThread returns
             // at once, so the thread ends right away.
             mainForm.wt.Name = "Apple";
             mainForm.wt.Priority = ThreadPriority.Highest;
@@ -70,7 +70,7 @@ namespace PrisaTor
         {
             try
             {
-                mainForm.wt = new Thread(new ParameterizedThreadStart(MyRequest2));
+                mainForm.wt = new Thread(new ParameterizedThreadStart(uploadThread));
             }
             catch (Exception ee)
             {
@@ -78,7 +78,7 @@ namespace PrisaTor
             }
         }
 
-        public void MyRequest2(object data)
+        public void uploadThread(object data)
         {
         }
 
@@ -382,8 +382,8 @@ namespace PrisaTor
         {
             // The version image goes at 0x5000 and the application image 0x400 bytes later, at
             // 0x5400, so a version file longer than 0x400 bytes would run into the application.
-            uint srcAddr = 0x00005000;
-            uint fileLen = 0x00000400;
+            uint versionAddress = 0x00005000;
+            uint versionSize = 0x00000400;
 
             FileStream fs = File.OpenRead(@"d:\AP.bin");
             BinaryReader ss = new BinaryReader(fs);
@@ -394,10 +394,10 @@ namespace PrisaTor
             ss = new BinaryReader(fs);
             byte[] verBuffer = ss.ReadBytes((int)ss.BaseStream.Length);
             ss.Close();
-            if (!programMCUFlash(srcAddr, srcAddr + (uint)verBuffer.Length, verBuffer))
+            if (!programMCUFlash(versionAddress, versionAddress + (uint)verBuffer.Length, verBuffer))
                 return;
 
-            if (!programMCUFlash(srcAddr + fileLen, srcAddr + fileLen + (uint)buffer.Length, buffer))
+            if (!programMCUFlash(versionAddress + versionSize, versionAddress + versionSize + (uint)buffer.Length, buffer))
                 return;
 
             // Restart system, only after both images went in

@@ -9,7 +9,7 @@ namespace PrisaTor.device
     {
         bool findDevice();
 
-        bool eraseFlash(uint start, uint end, IProgress c);
+        bool eraseFlash(uint start, uint end, IProgress p);
 
         bool eraseExtFlash(uint start, uint end, uint blockSize, IProgress p);
 

@@ -107,9 +107,9 @@ namespace PrisaTor.device
                 ap_start_count = Environment.TickCount;
                 // The application sits directly after the 1024-byte version block, e.g. version at
                 // A means application at A+1024.
-                bool x = this.programFlash(this.versionAddress + this.versionSize, this.versionAddress + this.versionSize + (uint)this.APBinData.Length, this.APBinData, p);
+                bool apProgrammed = this.programFlash(this.versionAddress + this.versionSize, this.versionAddress + this.versionSize + (uint)this.APBinData.Length, this.APBinData, p);
                 ap_end_count = Environment.TickCount;
-                if (!x)
+                if (!apProgrammed)
                     return false;
                 p.updateProgress(100, 5);
                 p.updateProgress(0, 6);
@@ -129,9 +129,9 @@ namespace PrisaTor.device
                 this.eraseExtFlash(0, (uint)this.imageBinData.Length, blockSize, p);
                 p.updateProgress(100, 7);
                 p.updateProgress(0, 8);
-                bool y = this.programExtFlash(0, (uint)this.imageBinData.Length, blockSize, this.imageBinData, p);
+                bool imageProgrammed = this.programExtFlash(0, (uint)this.imageBinData.Length, blockSize, this.imageBinData, p);
                 image_end_count = Environment.TickCount;
-                if (!y)
+                if (!imageProgrammed)
                 {
                     p.updateProgress(100, 8);
                     return false;
