@@ -115,9 +115,6 @@ namespace PrisaTor
         /// </summary>
         private bool getParameter(bool isExe)
         {
-            byte[] bStr = new byte[1024 * 1024];
-            Array.Clear(bStr, 0, bStr.Length);
-            
             frm5 = new Form5(this);
             if (frm5.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -1046,7 +1043,7 @@ namespace PrisaTor
             // An image needing less than 0.1 keeps its full size.
             for (int i = 100; i > 0; i--)
             {
-                float d = (float)i * 0.1f;
+                float d = i * 0.1f;
                 float dw = picWidth * d;
                 float dh=picHeight * d;
                 if (dw <= Width&& dh <= Height)
@@ -1811,7 +1808,7 @@ namespace PrisaTor
                 {
                     for (uint col = 0; col < width; col++)
                     {
-                        long src = row * (long)(width * 3 + width % 4) + col * 3;
+                        long src = row * (width * 3 + width % 4) + col * 3;
                         pixels[pos] = pixels[src];
                         pixels[pos + 1] = pixels[src + 1];
                         pixels[pos + 2] = pixels[src + 2];

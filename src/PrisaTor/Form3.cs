@@ -200,8 +200,7 @@ namespace PrisaTor
         /// </summary>
         public Bitmap SetBrightness(Bitmap bm, int brightness)
         {
-            Bitmap temp = bm;
-            Bitmap bmap = (Bitmap)temp.Clone();
+            Bitmap bmap = (Bitmap)bm.Clone();
             Color c;
 
             // brightness is clamped to -255..255, so any value beyond that gives the same result
@@ -243,17 +242,12 @@ namespace PrisaTor
             // Only the file name is kept, so the saved copy always ends in .bmp whatever the
             // source format; e.g. photo.png becomes tmp\photo.bmp.
             string filename = Path.GetFileNameWithoutExtension(this.m_sImagePath);
-            string extension = Path.GetExtension(this.m_sImagePath);
             string sSourceFilename;
 
-            string ss = Path.GetFileNameWithoutExtension(this.m_sImageName);
-
-            int width = bm.Width;
-            int height = bm.Height;
             sSourceFilename = sSourcePath + Path.DirectorySeparatorChar + filename + ".bmp";
             mainForm.SaveBitmap(bm, sSourceFilename);
 
-            // Points the map entry for the original path at the saved copy, so opening the same
+            // Points the map entry for the listed name at the saved copy, so opening the same
             // image again shows the edited version.
             mainForm.maps[this.m_sImageName] = this.m_sImagePath = sSourceFilename;
             // bm is disposed here and again in FormClosed, which runs when Close is called on the
@@ -264,11 +258,7 @@ namespace PrisaTor
 
         public string GetAppDir()
         {
-            string szAppDir;
-
-            szAppDir = Application.StartupPath;
-
-            return szAppDir;
+            return Application.StartupPath;
         }
 
         public string MakeAppDir(string sDirName)

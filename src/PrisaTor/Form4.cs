@@ -158,8 +158,8 @@ namespace PrisaTor
             }
 
             // Form Command
-            data[0] = (byte)cmd;
-            data[1] = (byte)param1;
+            data[0] = cmd;
+            data[1] = param1;
             data[4] = (byte)(param2 & 0xFF);
             data[5] = (byte)((param2 >> 8) & 0xFF);
             data[6] = (byte)((param2 >> 16) & 0xFF);
@@ -250,8 +250,8 @@ namespace PrisaTor
             }
 
             // Form Command
-            cmdData[0] = (byte)cmd;
-            cmdData[1] = (byte)param1;
+            cmdData[0] = cmd;
+            cmdData[1] = param1;
             // The CRC bytes are zeroed before ComputeChecksum so the checksum covers the header
             // and the payload with those two bytes empty.
             cmdData[2] = 0;

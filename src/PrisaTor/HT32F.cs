@@ -45,7 +45,7 @@ namespace PrisaTor
         private bool isDeviceIdAvaliable()
         {
             byte[] d = new byte[32];
-            if (!sendCmd((byte)0xf2, (byte)0xc1, 0, (UInt32)d.Length, d))
+            if (!sendCmd(0xf2, 0xc1, 0, (UInt32)d.Length, d))
             {
                 this.closeDevice();
                 return false;
@@ -445,7 +445,7 @@ namespace PrisaTor
                         // The last piece is sized to what is left of the range. For example, a
                         // length of 0x18000 gives pieces of 0x10000 and 0x8000.
                         tempbuffer = new Byte[(int)start_addr + (int)length - (int)i];
-                        if (sendCmd(0xF4, 0xc0, i, ((UInt32)start_addr) + (UInt32)length - (UInt32)i, tempbuffer))
+                        if (sendCmd(0xF4, 0xc0, i, start_addr + length - i, tempbuffer))
                             Array.Copy(tempbuffer, 0, databuffer, i - start_addr, (int)start_addr + (int)length - (int)i);
                         else
                             return false;
@@ -460,7 +460,7 @@ namespace PrisaTor
                     }
                     for (int j = 0; j < tempbuffer.Length; j++)
                     {
-                        if (tempbuffer[j] != data[j + (long)i - (long)start_addr])
+                        if (tempbuffer[j] != data[j + i - start_addr])
                         {
                             bIsVerifyFileNotEqual = true;
                             break;
@@ -529,7 +529,7 @@ namespace PrisaTor
             else
             {
                 // Internal flash is read in 1 KiB blocks, and every byte of data is compared.
-                databuffer = readFlash(start_addr, (UInt32)start_addr + length, 0x400, p);
+                databuffer = readFlash(start_addr, start_addr + length, 0x400, p);
                 if (databuffer == null)
                 {
                     return false;

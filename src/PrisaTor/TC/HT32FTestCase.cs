@@ -102,7 +102,7 @@ namespace PrisaTor.TC
                 buffer[i] = (byte)(i);
             }
             
-            result = device.programFlash((uint)internalStartAddress, (uint)internalStartAddress + internalExtendLength, buffer, null);
+            result = device.programFlash(internalStartAddress, internalStartAddress + internalExtendLength, buffer, null);
             if (result)
             {
                 // The readback goes into the same buffer, which is then checked against the

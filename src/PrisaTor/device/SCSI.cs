@@ -74,7 +74,7 @@ namespace PrisaTor.device
                 // The sense offset is measured from the start of the wrapper, because the wrapper
                 // is the buffer handed to the driver. OffsetOf follows any change to Filler or to
                 // the struct size.
-                this.SenseInfoOffset = (UInt32)(IntPtr)Marshal.OffsetOf(typeof(SCSI_PASS_THROUGH_DIRECT_WITH_BUFFER), "ucSenseBuf");
+                this.SenseInfoOffset = (UInt32)Marshal.OffsetOf(typeof(SCSI_PASS_THROUGH_DIRECT_WITH_BUFFER), "ucSenseBuf");
                 this.Cdb = new byte[16];
                 this.DataTransferLength = dataTransferLength;
             }
@@ -267,8 +267,7 @@ namespace PrisaTor.device
                 return false;
             }
 
-            rt = true;
-            return rt;
+            return true;
         }
     }
 }

@@ -114,7 +114,7 @@ namespace PrisaTor.Pic.Compress
                 imageCompressedSize = (int)ms.Length;
                 srcBuf = null;
                 ms.Seek(0, SeekOrigin.Begin);
-                return (Stream)ms;
+                return ms;
             }
             for (Int32 i = 0; i < src.Length; i++)
             {
@@ -153,7 +153,7 @@ namespace PrisaTor.Pic.Compress
             }
             imageCompressedSize = (int)ms.Length;
             ms.Seek(0, SeekOrigin.Begin);
-            return (Stream)ms;
+            return ms;
         }
 
         //RLE 字节流压缩 -- 释义 转换为 按 UInt16[]  整型调用 RLE数据压缩处理
